@@ -7,10 +7,6 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using Welmetia;
 using Welmetia.Timing;
-using Welmetia.Security;
-using Welmetia.DependencyInjection;
-using Welmetia.Diagnostics;
-using Welmetia.WindowsForms.Admin;
 
 
 namespace SolneLio.DesktopSharing

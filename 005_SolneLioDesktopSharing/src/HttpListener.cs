@@ -49,7 +49,7 @@ namespace SolneLio.DesktopSharing {
 				string userRealmPasswordHash = RemoteDesktopShare.LocalGetUserRealmPasswordHash(remoteDesktopShare);
 				
 				IDictionary authProperties = null;
-				if (!BradeRix.Http.AuthenticationHelper.GetDigestAuthInfo(authorization, ref authProperties)) {
+				if (!BradeRix.Http.AuthenticationHelper.GetDigestAuthInfo(authorization, out authProperties)) {
 					return BradeRix.Http.AuthenticationHelper.CreateDigestAuthenticationFailureResponse(realm, uri, nonce);
 				}
 

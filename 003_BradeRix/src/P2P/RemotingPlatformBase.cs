@@ -52,7 +52,6 @@ namespace BradeRix.P2P
             {
                 System.Diagnostics.Debug.WriteLine("Attempting to listen on primary port: "+PrimaryChannelPort);
                 this.primaryChannel = new TcpChannel(PrimaryChannelPort);
-                this.primaryChannel.StartListening(null);
                 ChannelServices.RegisterChannel(this.primaryChannel);
             }
             catch(Exception e)

@@ -1,0 +1,66 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+
+using Xunit;
+
+using SolneLio.DesktopSharing;
+
+namespace SolneLioDesktopSharing.Tests
+{
+	/// <summary>
+	/// Starts the program once for the whole run, through its own Main on a UI thread of its own,
+	/// and runs test code on that thread.
+	/// </summary>
+	internal static class TheProgram
+	{
+		private static Form mainForm;
+
+		public static Form MainForm
+		{
+			get
+			{
+				lock (typeof(TheProgram))
+				{
+					if (mainForm == null)
+					{
+						Thread uiThread = new Thread(() => typeof(DesktopSharingForm).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));
+						uiThread.SetApartmentState(ApartmentState.STA);
+						uiThread.IsBackground = true;
+						uiThread.Start();
+						mainForm = WaitFor(() => Application.OpenForms.OfType<DesktopSharingForm>().FirstOrDefault(), 30000);
+						Assert.NotNull(mainForm);
+					}
+					return mainForm;
+				}
+			}
+		}
+
+		public static T OnUi<T>(Func<T> function)
+		{
+			return (T) MainForm.Invoke(function);
+		}
+
+		public static void OnUi(Action action)
+		{
+			MainForm.Invoke(action);
+		}
+
+		/// <summary>
+		/// Polls until the function gives a value other than its type's default, or the time is up.
+		/// </summary>
+		public static T WaitFor<T>(Func<T> function, int milliseconds)
+		{
+			DateTime end = DateTime.UtcNow.AddMilliseconds(milliseconds);
+			T value = function();
+			while (Equals(value, default(T)) && DateTime.UtcNow < end)
+			{
+				Thread.Sleep(50);
+				value = function();
+			}
+			return value;
+		}
+	}
+}
