@@ -51,6 +51,7 @@ namespace SolneLio.DesktopSharing
         {
             // Unpublish first so no new peers find the share while it is being torn down.
             AppState.UnshareDesktopShare(desktopShare);
+            RemoteDesktopShare.LocalRemoveShare(desktopShare);
             
             // We have to let go of the server side before we do anything else.
             RemotingServices.Disconnect(desktopShare);

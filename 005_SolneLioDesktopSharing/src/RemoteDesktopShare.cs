@@ -118,6 +118,12 @@ namespace SolneLio.DesktopSharing {
 			}
 		}
 
+		public static void LocalRemoveShare(RemoteDesktopShare remoteDesktopShare) {
+			lock (s_shareTable) {
+				s_shareTable.Remove(RemotingServices.GetObjectUri(remoteDesktopShare));
+			}
+		}
+
 		public static void LocalStopAllSnappers(RemoteDesktopShare remoteDesktopShare) {
 			remoteDesktopShare.StopAllSnappers();
 		}

@@ -136,7 +136,7 @@ namespace SolneLio.DesktopSharing
 			ms.Position = 0;
 			
 			// save state
-			this.latestWindowState = new WindowStateInfo(ms.ToArray(), revisionNumber++, width, height);
+			this.latestWindowState = new WindowStateInfo(ms.ToArray(), ++revisionNumber, width, height);
 			
 			// fire event
 			EventHandler e = onSnap;

@@ -38,6 +38,11 @@ namespace SolneLioDesktopSharing.Tests
 			}
 		}
 
+		public static void Start()
+		{
+			Assert.NotNull(MainForm);
+		}
+
 		public static T OnUi<T>(Func<T> function)
 		{
 			return (T) MainForm.Invoke(function);
