@@ -1,0 +1,124 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+
+using SolneLio.DesktopSharing;
+using SolneLio.DesktopSharing.UI;
+using Xunit;
+
+namespace SolneLioDesktopSharing.Tests
+{
+	public class ConnectTests
+	{
+		[Fact]
+		public void TheSearchListsAPublishedShareOnceNotAStoppedOneAndGivesTheHashTheHostChecks()
+		{
+			TheProgram.Start();
+			RemoteDesktopShare published = DesktopShareManager.ShareDesktop("Published Desktop", "letmein");
+			RemoteDesktopShare stopped = DesktopShareManager.ShareDesktop("Stopped Desktop", "letmein");
+			DesktopShareManager.StopSharing(stopped);
+			FindRemoteDesktopShareForm form = TheProgram.OnUi(() => new FindRemoteDesktopShareForm());
+			try
+			{
+				ListBox list = (ListBox) form.Controls.Find("listBoxShares", true).Single();
+				TheProgram.OnUi(() =>
+				{
+					form.SetRemotingPlatformBase(AppState.Platform);
+					form.StartSearch();
+				});
+				Thread.Sleep(3500);
+
+				string[] listed = TheProgram.OnUi(() => list.Items.Cast<object>().Select(item => item.ToString()).ToArray());
+				Assert.Single(listed, "Published Desktop (" + Environment.MachineName + ")");
+				Assert.DoesNotContain(listed, name => name.StartsWith("Stopped Desktop"));
+
+				TheProgram.OnUi(() =>
+				{
+					list.SelectedIndex = Array.IndexOf(listed, "Published Desktop (" + Environment.MachineName + ")");
+					form.Controls.Find("textBoxPassword", true).Single().Text = "letmein";
+				});
+				DesktopShareHostNetworkInfo selected = form.SelectedRemoteDesktopShare;
+				Assert.Equal(published.NetworkInfo.SessionID, selected.SessionID);
+				WindowShareEntry entry = Assert.Single(selected.Proxy.GetWindowShareEntries(form.PasswordHash));
+				Assert.Equal("0", entry.WindowID);
+			}
+			finally
+			{
+				TheProgram.OnUi(() => form.Dispose());
+				DesktopShareManager.StopSharing(published);
+			}
+		}
+
+		[Fact]
+		public void ARemoteWindowDrawsTheSharedScreenAtItsOwnSize()
+		{
+			TheProgram.Start();
+			RemoteDesktopShare share = DesktopShareManager.ShareDesktop("Watched Desktop", "letmein");
+			try
+			{
+				TheProgram.WaitFor(() => RemoteDesktopShare.LocalGetImage(share, "0"), 10000);
+				TheProgram.OnUi(() => RemoteWindowForm.StartRemoteWindow(share.NetworkInfo, RemoteDesktopShare.HashPassword("letmein")));
+				Form window = TheProgram.OnUi(() => Application.OpenForms.OfType<RemoteWindowForm>().Single());
+				Control panel = window.Controls.Find("panel1", true).Single();
+				Thread.Sleep(1000);
+
+				// The screen's corner and the main window's menu bar, both outside the remote window,
+				// must show at the same places in the panel, which draws the screen unscaled.
+				Point corner = new Point(4, 4);
+				Point menuBar = TheProgram.OnUi(() => TheProgram.MainForm.PointToScreen(new Point(40, -4)));
+				Point panelOrigin = TheProgram.OnUi(() => panel.PointToScreen(Point.Empty));
+				using (Bitmap screen = Screenshot())
+				{
+					Assert.NotEqual(screen.GetPixel(corner.X, corner.Y).GetBrightness() > 0.5, screen.GetPixel(menuBar.X, menuBar.Y).GetBrightness() > 0.5);
+					foreach (Point point in new Point[] { corner, menuBar })
+					{
+						Color expected = screen.GetPixel(point.X, point.Y);
+						Color drawn = screen.GetPixel(panelOrigin.X + point.X, panelOrigin.Y + point.Y);
+						Assert.InRange(drawn.GetBrightness(), expected.GetBrightness() - 0.15, expected.GetBrightness() + 0.15);
+					}
+				}
+				TheProgram.OnUi(() => window.Close());
+				Assert.Empty(Application.OpenForms.OfType<RemoteWindowForm>());
+			}
+			finally
+			{
+				DesktopShareManager.StopSharing(share);
+			}
+		}
+
+		[Fact]
+		public void TheWatcherRaisesDisconnectedForAWrongPassword()
+		{
+			TheProgram.Start();
+			RemoteDesktopShare share = DesktopShareManager.ShareDesktop("Guarded Desktop", "letmein");
+			RemoteDesktopShareWatcherControl watcher = TheProgram.OnUi(() => new RemoteDesktopShareWatcherControl());
+			try
+			{
+				int disconnected = 0;
+				watcher.Disconnected += (sender, e) => disconnected++;
+
+				TheProgram.OnUi(() => watcher.SetRemoteDesktopShare(share.NetworkInfo, RemoteDesktopShare.HashPassword("guess")));
+
+				Assert.Equal(1, disconnected);
+			}
+			finally
+			{
+				TheProgram.OnUi(() => watcher.Disconnect());
+				DesktopShareManager.StopSharing(share);
+			}
+		}
+
+		private static Bitmap Screenshot()
+		{
+			Rectangle bounds = Screen.PrimaryScreen.Bounds;
+			Bitmap bitmap = new Bitmap(bounds.Width, bounds.Height);
+			using (Graphics graphics = Graphics.FromImage(bitmap))
+			{
+				graphics.CopyFromScreen(0, 0, 0, 0, bounds.Size);
+			}
+			return bitmap;
+		}
+	}
+}
