@@ -54,6 +54,25 @@ namespace SolneLioDesktopSharing.Tests
 		}
 
 		/// <summary>
+		/// Queues the action on the UI thread without waiting for it, as a click that opens a modal
+		/// dialog must be.
+		/// </summary>
+		public static void Post(Action action)
+		{
+			MainForm.BeginInvoke(action);
+		}
+
+		public static Form WaitForForm(Func<Form, bool> match)
+		{
+			return WaitFor(() => OnUi(() => Application.OpenForms.Cast<Form>().FirstOrDefault(match)), 10000);
+		}
+
+		public static MenuItem MenuItem(string text)
+		{
+			return MainForm.Menu.MenuItems.Cast<MenuItem>().SelectMany(menu => menu.MenuItems.Cast<MenuItem>()).Single(item => item.Text == text);
+		}
+
+		/// <summary>
 		/// Polls until the function gives a value other than its type's default, or the time is up.
 		/// </summary>
 		public static T WaitFor<T>(Func<T> function, int milliseconds)
