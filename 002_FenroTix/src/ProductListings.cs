@@ -20,7 +20,7 @@ namespace FenroTix
 			// utility class.
 		}
 
-		public ProductListing[] GetProductListings()
+		public static ProductListing[] GetProductListings()
 		{
 			return (ProductListing[]) s_products.ToArray(typeof(ProductListing));
 		}

@@ -15,7 +15,7 @@ namespace BradeRix.Messaging
 		{
 			get
 			{
-				return null;
+				return outgoingEnvelope;
 			}
 		}
 
