@@ -30,7 +30,7 @@ namespace SolneLioDesktopSharing.Tests
 						uiThread.SetApartmentState(ApartmentState.STA);
 						uiThread.IsBackground = true;
 						uiThread.Start();
-						mainForm = WaitFor(() => Application.OpenForms.OfType<DesktopSharingForm>().FirstOrDefault(), 30000);
+						mainForm = WaitFor(() => Application.OpenForms.OfType<DesktopSharingForm>().FirstOrDefault(form => form.Visible), 30000);
 						Assert.NotNull(mainForm);
 					}
 					return mainForm;

@@ -35,7 +35,9 @@ namespace SolneLioDesktopSharing.Tests
 				string path = new Uri(address).AbsolutePath;
 				Assert.Contains(path + "?image=1", Body(page));
 
-				HttpWebResponse image = Get(address + "?image=1", Authorization(path + "?image=1", realm, Challenge(challenge, "nonce"), "webpass"));
+				// As the page reloads it, and with qop=auth as browsers answer.
+				string imageUri = path + "?image=1&time=1234";
+				HttpWebResponse image = Get(address + "?image=1&time=1234", Authorization(imageUri, realm, Challenge(challenge, "nonce"), "webpass", "auth"));
 				Assert.Equal("image/jpeg", image.ContentType);
 				Assert.Equal(RemoteDesktopShare.LocalGetImage(share, "0").ImageBytes.Length, image.ContentLength);
 			}
@@ -118,13 +120,15 @@ namespace SolneLioDesktopSharing.Tests
 		}
 
 		/// <summary>
-		/// A Digest answer as RFC 2617 gives it without qop, for the empty user name.
+		/// A Digest answer as RFC 2617 gives it, for the empty user name, with or without qop.
 		/// </summary>
-		private static string Authorization(string address, string realm, string nonce, string password)
+		private static string Authorization(string address, string realm, string nonce, string password, string qop = null)
 		{
 			string uri = address.StartsWith("/") ? address : new Uri(address).AbsolutePath;
-			string response = Md5(Md5(":" + realm + ":" + password) + ":" + nonce + ":" + Md5("GET:" + uri));
-			return "Digest username=\"\", realm=\"" + realm + "\", nonce=\"" + nonce + "\", uri=\"" + uri + "\", response=\"" + response + "\"";
+			string middle = qop == null ? nonce : nonce + ":00000001:0a4f113b:" + qop;
+			string response = Md5(Md5(":" + realm + ":" + password) + ":" + middle + ":" + Md5("GET:" + uri));
+			string answer = "Digest username=\"\", realm=\"" + realm + "\", nonce=\"" + nonce + "\", uri=\"" + uri + "\", response=\"" + response + "\"";
+			return qop == null ? answer : answer + ", qop=" + qop + ", nc=00000001, cnonce=\"0a4f113b\"";
 		}
 
 		private static string Md5(string text)
