@@ -62,21 +62,26 @@ namespace SolneLioDesktopSharing.Tests
 				TheProgram.OnUi(() => RemoteWindowForm.StartRemoteWindow(share.NetworkInfo, RemoteDesktopShare.HashPassword("letmein")));
 				Form window = TheProgram.OnUi(() => Application.OpenForms.OfType<RemoteWindowForm>().Single());
 				Control panel = window.Controls.Find("panel1", true).Single();
-				Thread.Sleep(1000);
 
 				// The screen's corner and the main window's menu bar, both outside the remote window,
 				// must show at the same places in the panel, which draws the screen unscaled.
 				Point corner = new Point(4, 4);
 				Point menuBar = TheProgram.OnUi(() => TheProgram.MainForm.PointToScreen(new Point(40, -4)));
 				Point panelOrigin = TheProgram.OnUi(() => panel.PointToScreen(Point.Empty));
+				Func<Bitmap, Point, double> drawnBrightness = (screen, point) => screen.GetPixel(panelOrigin.X + point.X, panelOrigin.Y + point.Y).GetBrightness();
+				TheProgram.WaitFor(() =>
+				{
+					using (Bitmap screen = Screenshot())
+					{
+						return drawnBrightness(screen, corner) != drawnBrightness(screen, menuBar);
+					}
+				}, 10000);
 				using (Bitmap screen = Screenshot())
 				{
 					Assert.NotEqual(screen.GetPixel(corner.X, corner.Y).GetBrightness() > 0.5, screen.GetPixel(menuBar.X, menuBar.Y).GetBrightness() > 0.5);
 					foreach (Point point in new Point[] { corner, menuBar })
 					{
-						Color expected = screen.GetPixel(point.X, point.Y);
-						Color drawn = screen.GetPixel(panelOrigin.X + point.X, panelOrigin.Y + point.Y);
-						Assert.InRange(drawn.GetBrightness(), expected.GetBrightness() - 0.15, expected.GetBrightness() + 0.15);
+						Assert.InRange(drawnBrightness(screen, point), screen.GetPixel(point.X, point.Y).GetBrightness() - 0.15, screen.GetPixel(point.X, point.Y).GetBrightness() + 0.15);
 					}
 				}
 				TheProgram.OnUi(() => window.Close());
@@ -84,6 +89,7 @@ namespace SolneLioDesktopSharing.Tests
 			}
 			finally
 			{
+				TheProgram.OnUi(() => Application.OpenForms.OfType<RemoteWindowForm>().ToList().ForEach(window => window.Close()));
 				DesktopShareManager.StopSharing(share);
 			}
 		}

@@ -24,9 +24,9 @@ namespace SolneLioDesktopSharing.Tests
 			TheProgram.OnUi(() => TheProgram.MenuItem("Welmetia Home Page...").PerformClick());
 
 			string[] lines = TheProgram.WaitFor(() => File.ReadAllLines(opened).Length == 2 ? File.ReadAllLines(opened) : null, 10000);
-			Assert.EndsWith("FAQ.htm", lines[0]);
-			Assert.Contains("Share Desktop", File.ReadAllText(lines[0].Replace('\\', '/')));
-			Assert.Equal("http://examplesoft.example", lines[1]);
+			string faq = Assert.Single(lines, line => line.EndsWith("FAQ.htm"));
+			Assert.Contains("Share Desktop", File.ReadAllText(faq.Replace('\\', '/')));
+			Assert.Contains("http://examplesoft.example", lines);
 		}
 
 		[Fact]

@@ -32,6 +32,13 @@ namespace SolneLioDesktopSharing.Tests
 						uiThread.Start();
 						mainForm = WaitFor(() => Application.OpenForms.OfType<DesktopSharingForm>().FirstOrDefault(form => form.Visible), 30000);
 						Assert.NotNull(mainForm);
+						// Ends the program's message loop before Mono aborts its thread at exit, in
+						// the middle of a paint that then fails the run.
+						AppDomain.CurrentDomain.ProcessExit += (sender, e) =>
+						{
+							mainForm.Invoke(new Action(Application.ExitThread));
+							uiThread.Join(10000);
+						};
 					}
 					return mainForm;
 				}
