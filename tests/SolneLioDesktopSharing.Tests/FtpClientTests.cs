@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
+using System.Threading.Tasks;
 
 using BradeRix.Ftp;
 using Xunit;
@@ -110,6 +113,54 @@ namespace SolneLioDesktopSharing.Tests
 
 			Assert.False(File.Exists(Path.Combine(server.Root, "new-name.txt")));
 			Assert.Equal(FtpErrorCode.FileOrDirectoryDoesNotExist, Assert.Throws<FtpClientException>(() => ftp.DeleteFile("new-name.txt")).FtpErrorCode);
+		}
+
+		[Fact]
+		public void ADownloadEndsWhenTheServerSendsBothItsRepliesAtOnce()
+		{
+			// A scripted server that writes the RETR replies 150 and 226 in one piece, as a fast
+			// server's replies also arrive when the client reads them late.
+			TcpListener control = new TcpListener(IPAddress.Loopback, 0);
+			TcpListener data = new TcpListener(IPAddress.Loopback, 0);
+			control.Start();
+			data.Start();
+			int dataPort = ((IPEndPoint) data.LocalEndpoint).Port;
+			Task.Run(() =>
+			{
+				using (TcpClient client = control.AcceptTcpClient())
+				{
+					StreamReader reader = new StreamReader(client.GetStream());
+					Action<string> write = text => client.GetStream().Write(Encoding.ASCII.GetBytes(text), 0, text.Length);
+					Action<string, string> reply = (expected, text) =>
+					{
+						Assert.StartsWith(expected, reader.ReadLine());
+						write(text);
+					};
+					write("220 ready\r\n");
+					reply("USER", "230 logged in\r\n");
+					reply("TYPE I", "200 binary\r\n");
+					reply("PASV", "227 Entering Passive Mode (127,0,0,1," + (dataPort >> 8) + "," + (dataPort & 255) + ")\r\n");
+					using (TcpClient dataClient = data.AcceptTcpClient())
+					{
+						reply("RETR file.bin", "150 sending\r\n226 sent\r\n");
+						dataClient.GetStream().Write(new byte[] { 1, 2, 3 }, 0, 3);
+					}
+					reader.ReadLine();
+				}
+			});
+			FtpClient scripted = new FtpClient(new FtpConnectionSettings(FtpServer.Host, ((IPEndPoint) control.LocalEndpoint).Port, "user", "password"));
+			string local = Path.GetTempFileName();
+
+			Task download = Task.Run(() =>
+			{
+				scripted.Connect();
+				scripted.Download("file.bin", local);
+			});
+
+			Assert.True(download.Wait(10000));
+			Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(local));
+			control.Stop();
+			data.Stop();
 		}
 
 		private static string[] SortedList(string[] names)

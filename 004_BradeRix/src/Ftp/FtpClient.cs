@@ -310,6 +310,9 @@ namespace BradeRix.Ftp
 		private string ReadLineFromSocket()
 		{
 			int replyBufferLength;								
+			// A reply that came in with the one before it is already here; waiting for more would hang.
+			if(replyString.TrimStart('\r', '\n').IndexOf('\n') >= 0)
+				return ParseReplyString(false, null);
 			do
 			{				
 				replyBufferLength = connection.Receive(replyBuffer, replyBuffer.Length, 0);						
