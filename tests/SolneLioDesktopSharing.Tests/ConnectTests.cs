@@ -6,6 +6,7 @@ using System.Windows.Forms;
 
 using SolneLio.DesktopSharing;
 using SolneLio.DesktopSharing.UI;
+using Welmetia.Win32;
 using Xunit;
 
 namespace SolneLioDesktopSharing.Tests
@@ -71,17 +72,18 @@ namespace SolneLioDesktopSharing.Tests
 				Func<Bitmap, Point, double> drawnBrightness = (screen, point) => screen.GetPixel(panelOrigin.X + point.X, panelOrigin.Y + point.Y).GetBrightness();
 				TheProgram.WaitFor(() =>
 				{
-					using (Bitmap screen = Screenshot())
+					using (Bitmap screen = ScreenCapture.CaptureWindow(USER32.GetDesktopWindow()))
 					{
 						return drawnBrightness(screen, corner) != drawnBrightness(screen, menuBar);
 					}
 				}, 10000);
-				using (Bitmap screen = Screenshot())
+				using (Bitmap screen = ScreenCapture.CaptureWindow(USER32.GetDesktopWindow()))
 				{
 					Assert.NotEqual(screen.GetPixel(corner.X, corner.Y).GetBrightness() > 0.5, screen.GetPixel(menuBar.X, menuBar.Y).GetBrightness() > 0.5);
 					foreach (Point point in new Point[] { corner, menuBar })
 					{
-						Assert.InRange(drawnBrightness(screen, point), screen.GetPixel(point.X, point.Y).GetBrightness() - 0.15, screen.GetPixel(point.X, point.Y).GetBrightness() + 0.15);
+						double expected = screen.GetPixel(point.X, point.Y).GetBrightness();
+						Assert.InRange(drawnBrightness(screen, point), expected - 0.15, expected + 0.15);
 					}
 				}
 				TheProgram.OnUi(() => window.Close());
@@ -114,17 +116,6 @@ namespace SolneLioDesktopSharing.Tests
 				TheProgram.OnUi(() => watcher.Disconnect());
 				DesktopShareManager.StopSharing(share);
 			}
-		}
-
-		private static Bitmap Screenshot()
-		{
-			Rectangle bounds = Screen.PrimaryScreen.Bounds;
-			Bitmap bitmap = new Bitmap(bounds.Width, bounds.Height);
-			using (Graphics graphics = Graphics.FromImage(bitmap))
-			{
-				graphics.CopyFromScreen(0, 0, 0, 0, bounds.Size);
-			}
-			return bitmap;
 		}
 	}
 }
