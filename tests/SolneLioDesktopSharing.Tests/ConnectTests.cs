@@ -1,9 +1,14 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 
+using BradeRix.Discovery;
+using BradeRix.P2P;
 using SolneLio.DesktopSharing;
 using SolneLio.DesktopSharing.UI;
 using Welmetia.Win32;
@@ -49,6 +54,47 @@ namespace SolneLioDesktopSharing.Tests
 			{
 				TheProgram.OnUi(() => form.Dispose());
 				DesktopShareManager.StopSharing(published);
+			}
+		}
+
+		[Fact]
+		public void APeerWhosePrimaryPortIsTakenStillFindsTheShares()
+		{
+			TheProgram.Start();
+			RemoteDesktopShare published = DesktopShareManager.ShareDesktop("Found Desktop", "letmein");
+			TcpListener taken = new TcpListener(IPAddress.Any, 0);
+			taken.Start();
+			try
+			{
+				PlatformOnTakenPort.TakenPort = ((IPEndPoint) taken.LocalEndpoint).Port;
+				RemotingPlatformBase platform = new PlatformOnTakenPort();
+				List<NetworkEndPointInfo> found = new List<NetworkEndPointInfo>();
+				RemotingEndPointSearcher searcher = platform.GetEndPointSearcher(new NetworkEndPointSearch(DesktopShareHostNetworkInfo.NetworkEndPointType));
+				searcher.EndPointsFound += endPoints => { lock (found) found.AddRange(endPoints); };
+
+				searcher.SendSearchRequest();
+
+				Assert.True(TheProgram.WaitFor(() => { lock (found) return found.OfType<DesktopShareHostNetworkInfo>().Any(info => info.SessionID == published.NetworkInfo.SessionID); }, 5000));
+				searcher.Dispose();
+			}
+			finally
+			{
+				taken.Stop();
+				DesktopShareManager.StopSharing(published);
+			}
+		}
+
+		/// <summary>
+		/// A platform with a fixed primary port, which the base constructor reads before any
+		/// constructor of this class runs.
+		/// </summary>
+		private class PlatformOnTakenPort : RemotingPlatformBase
+		{
+			public static int TakenPort;
+
+			public override int PrimaryChannelPort
+			{
+				get { return TakenPort; }
 			}
 		}
 

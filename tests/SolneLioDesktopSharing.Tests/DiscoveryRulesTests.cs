@@ -1,6 +1,10 @@
+using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 
 using BradeRix.Discovery;
+using BradeRix.P2P;
 using BradeRix.Transports;
 using SolneLio.DesktopSharing;
 using Xunit;
@@ -40,6 +44,26 @@ namespace SolneLioDesktopSharing.Tests
 			Assert.Equal(299 % 256, data[299]);
 			Assert.Equal(buffer.Length, offset);
 			Assert.False(BlobFormatter.ParseBlob(buffer, 0, first.Length - 1, out classification, out data, out offset));
+		}
+
+		[Fact]
+		public void AReceivedPacketHoldingATypeFromOutsideTheLibraryIsDropped()
+		{
+			TheProgram.Start();
+			RemotingPlatformBase platform = AppState.Platform;
+			UdpRemotingReceiver receiver = new UdpRemotingReceiver(new UdpBlobReceiver(platform.MulticastIPAddress, platform.MulticastPort), platform.MulticastApplicationNamespaceUrl);
+			List<object> received = new List<object>();
+			receiver.PacketReceived += (url, data) => { lock (received) received.Add(data); };
+			Thread.Sleep(500);
+
+			platform.UdpRemotingSender.SendObject(new ArrayList { "not a search" });
+			platform.UdpRemotingSender.SendObject(new NetworkEndPointSearchRequest(new NetworkEndPointSearch(DesktopShareHostNetworkInfo.NetworkEndPointType), "tcp://localhost:1/none", "dropped-test"));
+
+			Assert.True(TheProgram.WaitFor(() => { lock (received) return received.OfType<NetworkEndPointSearchRequest>().Any(request => "dropped-test".Equals(request.RequestCookie)); }, 5000));
+			lock (received)
+			{
+				Assert.Empty(received.OfType<ArrayList>());
+			}
 		}
 	}
 }

@@ -59,7 +59,10 @@ namespace BradeRix.P2P
                 System.Diagnostics.Debug.WriteLine(
                     "TCP listener failed: perhaps port " + PrimaryChannelPort
                     + " is in use: " + e.ToString() + "\t" + e.StackTrace);
-                // Client-only, since we couldn't listen on the primary port!
+                // Client-only on the primary port: search replies still need a port to come
+                // back on, so any free one is listened on instead.
+                if(this.primaryChannel == null)
+                    this.primaryChannel = new TcpChannel(0);
             }
             this.udpBlobSender = new UdpBlobSender(MulticastIPAddress,
                 MulticastPort);
@@ -85,7 +88,7 @@ namespace BradeRix.P2P
         /// <p>If more than one derived platform class is run on the
         /// same computer at the same time, and they both attempt
         /// to bind to the same TCP channel port number, only the first
-        /// can listen; the others run in client-only mode.</p>
+        /// can listen on it; the others listen on any free port instead.</p>
         /// </remarks>
         public virtual int PrimaryChannelPort
         {

@@ -53,9 +53,10 @@ namespace BradeRix.Transports
 
 		private void Listen()
 		{
+            Socket listenSocket = null;
             try
             {
-                Socket listenSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+                listenSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                 listenSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
                 EndPoint ep = new IPEndPoint(IPAddress.Any, port);
                 IPEndPoint epPacket = new IPEndPoint(address, port);
@@ -97,6 +98,8 @@ namespace BradeRix.Transports
                 System.Diagnostics.Debug.WriteLine("UDP receive operation failed, not available for listen on " + address.ToString() + ":" + port + "...");
                 System.Diagnostics.Debug.WriteLine("Error: " + e.ToString());
                 System.Diagnostics.Debug.WriteLine(e.StackTrace);
+                if (listenSocket != null)
+                    listenSocket.Close();
             }
 		}
 

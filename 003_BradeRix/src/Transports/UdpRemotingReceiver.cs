@@ -3,6 +3,8 @@ using System.Collections;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.Serialization.Formatters;
+using System.Runtime.Serialization;
+using System.Reflection;
 using System.IO;
 
 namespace BradeRix.Transports
@@ -76,6 +78,7 @@ namespace BradeRix.Transports
 
 			BinaryFormatter formatter = new BinaryFormatter();
 			formatter.AssemblyFormat = FormatterAssemblyStyle.Full;
+			formatter.Binder = new LibraryTypeBinder();
 
 			MemoryStream receiveStream = new MemoryStream(data);
 			
@@ -99,6 +102,23 @@ namespace BradeRix.Transports
 				{
 					callbacks(remotingPacket.ApplicationNamespaceUrl, remotingPacket.Data);
 				}
+			}
+		}
+
+		/// <summary>
+		/// Lets a received packet hold only this library's own types, so that bytes from the
+		/// network can not make the formatter load and build any other type.
+		/// </summary>
+		private class LibraryTypeBinder : SerializationBinder
+		{
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Assembly library = typeof(UdpRemotingPacket).Assembly;
+				if(assemblyName == library.FullName && typeName.StartsWith("BradeRix."))
+				{
+					return library.GetType(typeName, true);
+				}
+				throw new SerializationException("A remoting packet may not hold the type " + typeName + ".");
 			}
 		}
 	}
