@@ -53,7 +53,7 @@ namespace SolneLio.DesktopSharing {
 					return BradeRix.Http.AuthenticationHelper.CreateDigestAuthenticationFailureResponse(realm, uri, nonce);
 				}
 
-				if (!BradeRix.Http.AuthenticationHelper.CheckDigestHash(authProperties, userRealmPasswordHash)) {
+				if (!BradeRix.Http.AuthenticationHelper.CheckDigestHash(authProperties, userRealmPasswordHash, (string) requestHeaders["__RequestVerb"])) {
 					return BradeRix.Http.AuthenticationHelper.CreateDigestAuthenticationFailureResponse(realm, uri, nonce);
 				}
 

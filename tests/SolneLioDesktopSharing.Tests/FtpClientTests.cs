@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 using BradeRix.Ftp;
@@ -161,6 +162,39 @@ namespace SolneLioDesktopSharing.Tests
 			Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(local));
 			control.Stop();
 			data.Stop();
+		}
+
+		[Fact]
+		public void AReplyThatArrivesInPiecesIsReadWhole()
+		{
+			// A scripted server whose multi-line greeting comes in three writes, the middle one
+			// ending inside a line.
+			TcpListener control = new TcpListener(IPAddress.Loopback, 0);
+			control.Start();
+			Task.Run(() =>
+			{
+				using (TcpClient client = control.AcceptTcpClient())
+				{
+					StreamReader reader = new StreamReader(client.GetStream());
+					foreach (string piece in new[] { "220-Welcome\r\n", "220 rea", "dy\r\n" })
+					{
+						client.GetStream().Write(Encoding.ASCII.GetBytes(piece), 0, piece.Length);
+						Thread.Sleep(300);
+					}
+					Assert.StartsWith("USER", reader.ReadLine());
+					client.GetStream().Write(Encoding.ASCII.GetBytes("230 logged in\r\n"), 0, 15);
+					reader.ReadLine();
+				}
+			});
+			FtpClient scripted = new FtpClient(new FtpConnectionSettings(FtpServer.Host, ((IPEndPoint) control.LocalEndpoint).Port, "user", "password"));
+			List<string> received = new List<string>();
+			scripted.LineReceived += (client, line) => received.Add(line);
+
+			scripted.Connect();
+
+			Assert.True(scripted.Connected);
+			Assert.Equal(new[] { "220-Welcome\r\n220 ready", "230 logged in" }, received);
+			control.Stop();
 		}
 
 		private static string[] SortedList(string[] names)

@@ -34,6 +34,8 @@ namespace SolneLioDesktopSharing.Tests
 				Assert.Equal("text/html", page.ContentType);
 				string path = new Uri(address).AbsolutePath;
 				Assert.Contains(path + "?image=1", Body(page));
+				HttpWebResponse posted = Get(address, Authorization(address, realm, Challenge(challenge, "nonce"), "webpass", null, "POST"), "POST");
+				Assert.Equal(HttpStatusCode.OK, posted.StatusCode);
 
 				// As the page reloads it, and with qop=auth as browsers answer.
 				string imageUri = path + "?image=1&time=1234";
@@ -89,9 +91,14 @@ namespace SolneLioDesktopSharing.Tests
 			Assert.Equal(HttpStatusCode.NotFound, Get(address, null).StatusCode);
 		}
 
-		internal static HttpWebResponse Get(string address, string authorization)
+		internal static HttpWebResponse Get(string address, string authorization, string method = "GET")
 		{
 			HttpWebRequest request = (HttpWebRequest) WebRequest.Create(address);
+			request.Method = method;
+			if (method == "POST")
+			{
+				request.ContentLength = 0;
+			}
 			if (authorization != null)
 			{
 				request.Headers["Authorization"] = authorization;
@@ -122,11 +129,11 @@ namespace SolneLioDesktopSharing.Tests
 		/// <summary>
 		/// A Digest answer as RFC 2617 gives it, for the empty user name, with or without qop.
 		/// </summary>
-		private static string Authorization(string address, string realm, string nonce, string password, string qop = null)
+		private static string Authorization(string address, string realm, string nonce, string password, string qop = null, string method = "GET")
 		{
 			string uri = address.StartsWith("/") ? address : new Uri(address).AbsolutePath;
 			string middle = qop == null ? nonce : nonce + ":00000001:0a4f113b:" + qop;
-			string response = Md5(Md5(":" + realm + ":" + password) + ":" + middle + ":" + Md5("GET:" + uri));
+			string response = Md5(Md5(":" + realm + ":" + password) + ":" + middle + ":" + Md5(method + ":" + uri));
 			string answer = "Digest username=\"\", realm=\"" + realm + "\", nonce=\"" + nonce + "\", uri=\"" + uri + "\", response=\"" + response + "\"";
 			return qop == null ? answer : answer + ", qop=" + qop + ", nc=00000001, cnonce=\"0a4f113b\"";
 		}

@@ -131,6 +131,8 @@ namespace BradeRix.Ftp
 			}
 			catch(Exception)
 			{				
+				connection.Close();
+				connection = null;
 				throw new FtpClientException(FtpErrorCode.ServerConnectFailure);
 			}
 
@@ -182,14 +184,13 @@ namespace BradeRix.Ftp
 			{
 				string strResponse;
 				int nResponseCode;
-				SendCommandAndReadReply("QUIT", out strResponse, out nResponseCode);
-			
 				try
 				{
-					connection.Close();
+					SendCommandAndReadReply("QUIT", out strResponse, out nResponseCode);
 				}
 				finally
 				{
+					connection.Close();
 					connection = null;
 				}
 			}
@@ -234,6 +235,7 @@ namespace BradeRix.Ftp
 			}
 			catch(Exception)
 			{
+				sDataConnection.Close();
 				throw new FtpClientException(FtpErrorCode.ServerConnectFailure);
 			}
 
@@ -279,10 +281,10 @@ namespace BradeRix.Ftp
 		/// <param name="replyCode"></param>
 		private void ReadReply(out string reply, out int replyCode)
 		{
-			reply = ReadLineFromSocket();
+			reply = ReadLineFromSocket(false, null);
 			
 			// Try to extract the reply code, but if it fails, return -1 anyways
-			if(reply.Length > 3)
+			if(reply != null && reply.Length > 3)
 			{
 				try
 				{
@@ -307,20 +309,20 @@ namespace BradeRix.Ftp
 		/// or even if any are sent at all. 
 		/// </summary>
 		/// <returns>The parsed reply line.</returns>
-		private string ReadLineFromSocket()
+		private string ReadLineFromSocket(bool bMultipleLineResponse, string multiLineReplyCode)
 		{
 			int replyBufferLength;								
-			// A reply that came in with the one before it is already here; waiting for more would hang.
+			// A line that came in with the one before it is already here; waiting for more would hang.
 			if(replyString.TrimStart('\r', '\n').IndexOf('\n') >= 0)
-				return ParseReplyString(false, null);
+				return ParseReplyString(bMultipleLineResponse, multiLineReplyCode);
 			do
 			{				
 				replyBufferLength = connection.Receive(replyBuffer, replyBuffer.Length, 0);						
 				replyString += Encoding.ASCII.GetString(replyBuffer, 0, replyBufferLength);
 			}
-			while(replyBufferLength >= replyBuffer.Length);
+			while(replyBufferLength > 0 && replyString.TrimStart('\r', '\n').IndexOf('\n') < 0);
 			
-			return ParseReplyString(false, null);		
+			return ParseReplyString(bMultipleLineResponse, multiLineReplyCode);		
 		}
 
 		/// <summary>
@@ -347,7 +349,7 @@ namespace BradeRix.Ftp
 			}
 
 			// Skip to the first \r
-			int nFirstCR = nLeadingCRLFs + 1;
+			int nFirstCR = nLeadingCRLFs;
 			while(nFirstCR < replyString.Length)
 			{
 				ch = replyString[nFirstCR];
@@ -391,18 +393,18 @@ namespace BradeRix.Ftp
 					multiLineReplyCode = sLine.Substring(0, 3);
 				}
 				// A multi-line reply, need to find the terminating code line
-				sLine = sLine + "\r\n" + ParseReplyString(true, multiLineReplyCode);				
+				sLine = sLine + "\r\n" + ReadLineFromSocket(true, multiLineReplyCode);				
 			}
 			else if(bMultipleLineResponse)
 			{										
 				// Check for the terminating code response, if needed					
 				if(sLine.Length < 4)
 				{						
-					sLine = sLine + "\r\n" + ParseReplyString(true, multiLineReplyCode);										
+					sLine = sLine + "\r\n" + ReadLineFromSocket(true, multiLineReplyCode);										
 				}
 				else if(!sLine.StartsWith(multiLineReplyCode))
 				{
-					sLine = sLine + "\r\n" + ParseReplyString(true, multiLineReplyCode);
+					sLine = sLine + "\r\n" + ReadLineFromSocket(true, multiLineReplyCode);
 				}	
 			}
 
@@ -473,6 +475,7 @@ namespace BradeRix.Ftp
 			SendCommandAndReadReply(dirCommand, out sResponse, out replyCode);				
 			if(replyCode != 150 && replyCode != 125)
 			{
+				dataConnection.Close();
 				throw new FtpClientException(FtpErrorCode.Unknown, sResponse);
 			}
 			
@@ -769,6 +772,7 @@ namespace BradeRix.Ftp
 			SendCommandAndReadReply("RETR " + remoteFileName, out response, out replyCode);
 			if(replyCode != 150 && replyCode != 125)
 			{
+				dataConnection.Close();
 				throw new FtpClientException(FtpErrorCode.Unknown, response);
 			}
 
@@ -839,6 +843,7 @@ namespace BradeRix.Ftp
 				case 150:
 					break;				
 				default:					
+					dataConnection.Close();
 					throw new FtpClientException(FtpErrorCode.Unknown, response);
 			}
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Globalization;
 using System.Collections;
 using System.Collections.Specialized;
+using System.Text.RegularExpressions;
 using System.Security.Cryptography;
 using System.Runtime.Remoting.Channels;
 
@@ -116,7 +117,8 @@ namespace BradeRix.Http
 			properties = new ListDictionary();
 			try
 			{
-				string[] keyValuePairs = authValues.Split(new char[]{','});
+				// Commas inside a quoted value, as in a uri, do not end a pair
+				string[] keyValuePairs = Regex.Split(authValues, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
 				foreach(string keyValuePair in keyValuePairs)
 				{
 					string[] kvSplit = keyValuePair.Split(new char[]{'='}, 2);				
@@ -151,15 +153,16 @@ namespace BradeRix.Http
 		/// </summary>
 		/// <param name="requestInfo"></param>
 		/// <param name="userRealmPasswordHash"></param>
+		/// <param name="method">The request's method, such as GET or POST.</param>
 		/// <returns></returns>
-		public static bool CheckDigestHash(IDictionary requestInfo, string userRealmPasswordHash)
+		public static bool CheckDigestHash(IDictionary requestInfo, string userRealmPasswordHash, string method)
 		{
 			string uri = (string)requestInfo["uri"];
 			string response = (string)requestInfo["response"];
 			string userPassRealmHash = userRealmPasswordHash;
 				
 			// Calculate hash
-			string a2Fmt = string.Format("{0}:{1}", "GET", uri);
+			string a2Fmt = string.Format("{0}:{1}", method, uri);
 			string a2 = HashMD5(a2Fmt);
 			string concatFmt;
 			string computedResponse;

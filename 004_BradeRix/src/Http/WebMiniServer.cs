@@ -21,6 +21,7 @@ namespace BradeRix.Http
 		#region Fields		
 	
 		private HttpServerChannel channel;
+		private string password;
 
 		#endregion
 
@@ -55,6 +56,22 @@ namespace BradeRix.Http
 			get
 			{
 				return channel.GetChannelUri();
+			}
+		}
+
+		/// <summary>
+		/// Gets or sets the password that the default HandleRequest asks of every user. While
+		/// none is set, no one is let in.
+		/// </summary>
+		public string Password
+		{
+			get
+			{
+				return password;
+			}
+			set
+			{
+				password = value;
 			}
 		}
 
@@ -109,7 +126,7 @@ namespace BradeRix.Http
 					if(AuthenticationHelper.GetBasicAuthInfo(authorization, out user, out password))
 					{
 						Console.WriteLine("User: " + user);
-						bAuthorized = true;
+						bAuthorized = (password == Password);
 					}
 				}
 
@@ -125,18 +142,18 @@ namespace BradeRix.Http
 					}
 					string username = (string)properties["username"];
 					string realm = (string)properties["realm"];
-					string password = "pass";
+					string password = Password;
 					string userRealmPasswordHash = AuthenticationHelper.GetUserRealmPasswordHash(username, realm, password);
-					bool bVerified = AuthenticationHelper.CheckDigestHash(properties, userRealmPasswordHash);
+					bool bVerified = AuthenticationHelper.CheckDigestHash(properties, userRealmPasswordHash, verb);
 					
 					Console.WriteLine("Hash Verified: " + bVerified);							
-					bAuthorized = false;
+					bAuthorized = bVerified && password != null && AuthenticationHelper.ValidateExpirationTimeNonce((string)properties["nonce"]);
 				}
 			}		
 			if(!bAuthorized)
 			{
 				// Provide a failure response for Digest authorization
-				return AuthenticationHelper.CreateDigestAuthenticationFailureResponse("ControlPanel", "/controlPanel", "84e0a095cfd25153b2e4014ea87a0980");
+				return AuthenticationHelper.CreateDigestAuthenticationFailureResponse("ControlPanel", "/controlPanel", AuthenticationHelper.GetExpirationTimeNonce(DateTime.UtcNow.AddHours(2)));
 			}				
 			
 			// Attempt to retrieve content
