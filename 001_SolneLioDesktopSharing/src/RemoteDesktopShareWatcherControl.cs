@@ -60,6 +60,8 @@ namespace SolneLio.DesktopSharing
 		{
 			// Stops any earlier worker first, so only one thread ever polls.
 			Disconnect(); 
+			// Revision numbers are the host's own, so none seen from an earlier host counts.
+			latestImageRevisionNumber = -1;
 			this.remoteShareNetworkInfo = networkInfo;	
 			this.remoteShareProxy = networkInfo.Proxy;	
 			this.passwordHash = passwordHash; 
@@ -116,8 +118,16 @@ namespace SolneLio.DesktopSharing
 						latestImage = Image.FromStream(s); 
 						latestImageSize = latestImage.Size; 
 					}
-					UpdateScaleToWindowSettings(); 
-					Invalidate(true); 
+					// The panel is laid out on the UI thread; the worker only posts that there.
+					if (InvokeRequired)
+					{
+						BeginInvoke(new EventHandler(RemoteDesktopShareWatcherControl_Resize), new object[] { this, EventArgs.Empty });
+					}
+					else
+					{
+						UpdateScaleToWindowSettings(); 
+						Invalidate(true); 
+					}
 				}
 			}
 			catch
@@ -132,10 +142,11 @@ namespace SolneLio.DesktopSharing
 
 		protected override void Dispose(bool disposing)
 		{
-			// Only sets the flag here, so the worker stops after its current wait.
+			// From the finalizer only the flag is set, so the worker stops after its current wait.
 			this.bQuitRefreshing = true; 
 			if(disposing) 
 			{
+				Disconnect();
 				if(components != null) 
 					components.Dispose(); 
 			}

@@ -143,6 +143,62 @@ namespace SolneLioDesktopSharing.Tests
 		}
 
 		[Fact]
+		public void TheWatcherLaysOutANewImageOnTheUiThreadAndTakesANewHostsFirstImage()
+		{
+			TheProgram.Start();
+			RemoteDesktopShare first = new RemoteDesktopShare("First Desktop", "letmein");
+			RemoteDesktopShare second = new RemoteDesktopShare("Second Desktop", "letmein");
+			WindowImageSnapper firstSnapper = new WindowImageSnapper(USER32.GetDesktopWindow(), "Main", "0");
+			WindowImageSnapper secondSnapper = new WindowImageSnapper(USER32.GetDesktopWindow(), "Main", "0");
+			secondSnapper.Settings.MaxWidth = 100;
+			firstSnapper.UpdateSnapshot();
+			secondSnapper.UpdateSnapshot();
+			secondSnapper.UpdateSnapshot();
+			RemoteDesktopShare.LocalAddWindowImageSnapper(first, firstSnapper);
+			RemoteDesktopShare.LocalAddWindowImageSnapper(second, secondSnapper);
+			RemoteDesktopShareWatcherControl watcher = null;
+			Form form = TheProgram.OnUi(() =>
+			{
+				Form host = new Form();
+				watcher = new RemoteDesktopShareWatcherControl();
+				watcher.Size = new Size(50, 50);
+				host.Controls.Add(watcher);
+				host.Show();
+				return host;
+			});
+			Control panel = watcher.Controls.Find("panel1", true).Single();
+			int disconnected = 0;
+			watcher.Disconnected += (sender, e) => disconnected++;
+			Control.CheckForIllegalCrossThreadCalls = true;
+			try
+			{
+				TheProgram.OnUi(() => watcher.SetRemoteDesktopShare(first.NetworkInfo, RemoteDesktopShare.HashPassword("letmein")));
+				Assert.InRange(TheProgram.OnUi(() => panel.ClientSize.Width), 201, 1024);
+
+				// Revision 1, which the watcher's own thread fetches.
+				firstSnapper.Settings.MaxWidth = 200;
+				firstSnapper.UpdateSnapshot();
+				Assert.True(TheProgram.WaitFor(() => TheProgram.OnUi(() => panel.ClientSize.Width) == 200, 5000));
+				Assert.Equal(0, disconnected);
+
+				// The second host is also at revision 1.
+				TheProgram.OnUi(() => watcher.SetRemoteDesktopShare(second.NetworkInfo, RemoteDesktopShare.HashPassword("letmein")));
+				Assert.Equal(100, TheProgram.OnUi(() => panel.ClientSize.Width));
+			}
+			finally
+			{
+				Control.CheckForIllegalCrossThreadCalls = false;
+				TheProgram.OnUi(() =>
+				{
+					watcher.Disconnect();
+					form.Dispose();
+				});
+				DesktopShareManager.StopSharing(first);
+				DesktopShareManager.StopSharing(second);
+			}
+		}
+
+		[Fact]
 		public void TheWatcherRaisesDisconnectedForAWrongPassword()
 		{
 			TheProgram.Start();
