@@ -546,6 +546,7 @@ namespace SolneLio.DesktopSharing
 				// User selected a share
 				RemoteWindowForm.StartRemoteWindow(frm.SelectedRemoteDesktopShare, frm.PasswordHash);
 			}
+			frm.Dispose();
 		}
 
 		private void menuItemOptionsShare_Click(object sender, System.EventArgs e)
@@ -563,6 +564,7 @@ namespace SolneLio.DesktopSharing
 				RemoteDesktopShare	desktopShare = DesktopShareManager.ShareDesktop(Environment.UserName + "'s Desktop", frm.Password);
 				listBoxSharedWindows.Items.Add(new SharedWindowListItem(desktopShare));
 			}
+			frm.Dispose();
 		}
 
 		private void ProcessShareWindow()
@@ -581,6 +583,7 @@ namespace SolneLio.DesktopSharing
 					RemoteDesktopShare	desktopShare = DesktopShareManager.ShareWindow(frm.SelectedWindow, frm.SessionName, frm.Password);
 					listBoxSharedWindows.Items.Add(new SharedWindowListItem(desktopShare));
 				}
+				frm.Dispose();
 			}
 		}
 
@@ -681,6 +684,7 @@ namespace SolneLio.DesktopSharing
                 SharePropertiesForm frm = new SharePropertiesForm();
                 frm.SetRemoteDesktopShare(sharedWindow.RemoteDesktopShare);
                 frm.ShowDialog(this);
+                frm.Dispose();
             }
         }
 
