@@ -72,9 +72,9 @@ namespace SolneLioDesktopSharing.Tests
 				RemotingEndPointSearcher searcher = platform.GetEndPointSearcher(new NetworkEndPointSearch(DesktopShareHostNetworkInfo.NetworkEndPointType));
 				searcher.EndPointsFound += endPoints => { lock (found) found.AddRange(endPoints); };
 
-				searcher.SendSearchRequest();
+				searcher.SendMultipleSearchRequest(3, 1000);
 
-				Assert.True(TheProgram.WaitFor(() => { lock (found) return found.OfType<DesktopShareHostNetworkInfo>().Any(info => info.SessionID == published.NetworkInfo.SessionID); }, 5000));
+				Assert.True(TheProgram.WaitFor(() => { lock (found) return found.OfType<DesktopShareHostNetworkInfo>().Any(info => info.SessionID == published.NetworkInfo.SessionID); }, 10000));
 				searcher.Dispose();
 			}
 			finally

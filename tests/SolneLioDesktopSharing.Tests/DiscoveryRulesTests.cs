@@ -54,12 +54,15 @@ namespace SolneLioDesktopSharing.Tests
 			UdpRemotingReceiver receiver = new UdpRemotingReceiver(new UdpBlobReceiver(platform.MulticastIPAddress, platform.MulticastPort), platform.MulticastApplicationNamespaceUrl);
 			List<object> received = new List<object>();
 			receiver.PacketReceived += (url, data) => { lock (received) received.Add(data); };
-			Thread.Sleep(500);
 
-			platform.UdpRemotingSender.SendObject(new ArrayList { "not a search" });
-			platform.UdpRemotingSender.SendObject(new NetworkEndPointSearchRequest(new NetworkEndPointSearch(DesktopShareHostNetworkInfo.NetworkEndPointType), "tcp://localhost:1/none", "dropped-test"));
-
-			Assert.True(TheProgram.WaitFor(() => { lock (received) return received.OfType<NetworkEndPointSearchRequest>().Any(request => "dropped-test".Equals(request.RequestCookie)); }, 5000));
+			// Sent again until the receiver, which starts listening on its own thread, has the search.
+			Assert.True(TheProgram.WaitFor(() =>
+			{
+				platform.UdpRemotingSender.SendObject(new ArrayList { "not a search" });
+				platform.UdpRemotingSender.SendObject(new NetworkEndPointSearchRequest(new NetworkEndPointSearch(DesktopShareHostNetworkInfo.NetworkEndPointType), "tcp://localhost:1/none", "dropped-test"));
+				Thread.Sleep(200);
+				lock (received) return received.OfType<NetworkEndPointSearchRequest>().Any(request => "dropped-test".Equals(request.RequestCookie));
+			}, 10000));
 			lock (received)
 			{
 				Assert.Empty(received.OfType<ArrayList>());
