@@ -311,16 +311,14 @@ namespace BradeRix.Ftp
 		/// <returns>The parsed reply line.</returns>
 		private string ReadLineFromSocket(bool bMultipleLineResponse, string multiLineReplyCode)
 		{
-			int replyBufferLength;								
-			// A line that came in with the one before it is already here; waiting for more would hang.
-			if(replyString.TrimStart('\r', '\n').IndexOf('\n') >= 0)
-				return ParseReplyString(bMultipleLineResponse, multiLineReplyCode);
-			do
+			int replyBufferLength = -1;								
+			// Receives until a whole line is here, which it already is when it came in with the line
+			// before it, or until the server closes the connection.
+			while(replyBufferLength != 0 && replyString.TrimStart('\r', '\n').IndexOf('\n') < 0)
 			{				
 				replyBufferLength = connection.Receive(replyBuffer, replyBuffer.Length, 0);						
 				replyString += Encoding.ASCII.GetString(replyBuffer, 0, replyBufferLength);
 			}
-			while(replyBufferLength > 0 && replyString.TrimStart('\r', '\n').IndexOf('\n') < 0);
 			
 			return ParseReplyString(bMultipleLineResponse, multiLineReplyCode);		
 		}
