@@ -31,7 +31,7 @@ namespace BradeRix.Transports
 		public UdpRemotingReceiver(UdpBlobReceiver udpBlobReceiver)
 		{
 			this.udpBlobReceiver = udpBlobReceiver;
-			this.udpBlobReceiver.BlobReceived +=new UdpBlobReceivedCallback(this.udbBlobReceiver_BlobReceived);
+			this.udpBlobReceiver.BlobReceived +=new UdpBlobReceivedCallback(this.udpBlobReceiver_BlobReceived);
 		}
 
 		/// <summary>
@@ -68,7 +68,7 @@ namespace BradeRix.Transports
 		/// </summary>
 		public event UdpRemotingPacketReceivedCallback PacketReceived;
 
-		private void udbBlobReceiver_BlobReceived(uint classification, byte[] data)
+		private void udpBlobReceiver_BlobReceived(uint classification, byte[] data)
 		{
 			if(classification != BlobClassification.RemotingBinary)
 			{
