@@ -251,8 +251,8 @@ namespace BradeRix.Ftp
 			// Strip line breaks so that arguments cannot inject further commands
 			if(command != null)
 				command = command.Replace("\r", "").Replace("\n", "");
-			byte[] cmdBytes = Encoding.ASCII.GetBytes((command + "\r\n").ToCharArray());
-			connection.Send(cmdBytes, cmdBytes.Length, 0);
+			byte[] cmdBytes = Encoding.ASCII.GetBytes(command + "\r\n");
+			connection.Send(cmdBytes, cmdBytes.Length, SocketFlags.None);
 			if(lineSent != null)
 			{
 				lineSent(this, command);
@@ -316,7 +316,7 @@ namespace BradeRix.Ftp
 			// before it, or until the server closes the connection.
 			while(replyBufferLength != 0 && replyString.TrimStart('\r', '\n').IndexOf('\n') < 0)
 			{				
-				replyBufferLength = connection.Receive(replyBuffer, replyBuffer.Length, 0);						
+				replyBufferLength = connection.Receive(replyBuffer, replyBuffer.Length, SocketFlags.None);						
 				replyString += Encoding.ASCII.GetString(replyBuffer, 0, replyBufferLength);
 			}
 			
@@ -482,7 +482,7 @@ namespace BradeRix.Ftp
 			int bytes;
 			do
 			{				
-				bytes = dataConnection.Receive(replyBuffer, replyBuffer.Length, 0);
+				bytes = dataConnection.Receive(replyBuffer, replyBuffer.Length, SocketFlags.None);
 				// Assuming all data formatted from server as ASCII, decode accordingly
 				fileList += Encoding.ASCII.GetString(replyBuffer, 0, bytes);	
 			}
@@ -778,7 +778,7 @@ namespace BradeRix.Ftp
 			int bytes;
 			do
 			{
-				bytes = dataConnection.Receive(replyBuffer, replyBuffer.Length, 0);
+				bytes = dataConnection.Receive(replyBuffer, replyBuffer.Length, SocketFlags.None);
 				targetStream.Write(replyBuffer, 0, bytes);
 			}
 			while(bytes > 0);
@@ -849,7 +849,7 @@ namespace BradeRix.Ftp
 			int bytes;
 			while((bytes = sourceStream.Read(replyBuffer, 0, replyBuffer.Length)) > 0)
 			{
-				dataConnection.Send(replyBuffer, bytes, 0);				
+				dataConnection.Send(replyBuffer, bytes, SocketFlags.None);				
 			}
 
 			try

@@ -521,7 +521,7 @@ namespace SolneLio.DesktopSharing
 
 		private void menuItemHelpAbout_Click(object sender, System.EventArgs e)
 		{
-			Welmetia.UI.HelpAboutForm.Show(this, "Welmetia", "Welmetia, L.L.C.", AppSettings.ApplicationName, AppSettings.Version, "2005", DateTime.UtcNow.Year.ToString(), AppSettings.FenroTixManager.SerialNumber, AppSettings.IsTrialVersion);
+			Welmetia.UI.HelpAboutForm.Show(this, "Welmetia", "Welmetia, L.L.C.", AppSettings.ApplicationName, AppSettings.Version, AppSettings.CopyrightYear, DateTime.UtcNow.Year.ToString(), AppSettings.FenroTixManager.SerialNumber, AppSettings.IsTrialVersion);
 		}
 
 		private void DesktopSharingForm_Load(object sender, System.EventArgs e)
