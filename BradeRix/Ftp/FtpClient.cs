@@ -552,8 +552,7 @@ namespace BradeRix.Ftp
 			}
 
 			// Extract the file size value from the response
-			long fileSize = long.Parse(response.Substring(4));
-			return fileSize;		
+			return long.Parse(response.Substring(4));
 		}
 
 		/// <summary>

@@ -143,9 +143,7 @@ namespace BradeRix.Http
 		/// <returns></returns>
 		public static string GetUserRealmPasswordHash(string username, string realm, string password)
 		{			
-			string concat = string.Format("{0}:{1}:{2}", username, realm, password);
-			string hash = HashMD5(concat);
-			return hash;
+			return HashMD5(string.Format("{0}:{1}:{2}", username, realm, password));
 		}
 
 		/// <summary>
@@ -159,7 +157,6 @@ namespace BradeRix.Http
 		{
 			string uri = (string)requestInfo["uri"];
 			string response = (string)requestInfo["response"];
-			string userPassRealmHash = userRealmPasswordHash;
 				
 			// Calculate hash
 			string a2Fmt = string.Format("{0}:{1}", method, uri);
@@ -170,7 +167,7 @@ namespace BradeRix.Http
 			{					
 				concatFmt = "{0}:{1}:{2}:{3}:{4}:{5}";		
 				string[] concatRefs = new string[6];
-				concatRefs[0] = userPassRealmHash;
+				concatRefs[0] = userRealmPasswordHash;
 				concatRefs[1] = (string)requestInfo["nonce"];
 				concatRefs[2] = (string)requestInfo["nc"];
 				concatRefs[3] = (string)requestInfo["cnonce"];
@@ -182,7 +179,7 @@ namespace BradeRix.Http
 			{					
 				concatFmt = "{0}:{1}:{2}";
 				string[] concatRefs = new string[3];
-				concatRefs[0] = userPassRealmHash;
+				concatRefs[0] = userRealmPasswordHash;
 				concatRefs[1] = (string)requestInfo["nonce"];
 				concatRefs[2] = a2;
 				computedResponse = string.Format(concatFmt, concatRefs);

@@ -104,10 +104,7 @@ namespace BradeRix.Http
 		/// <returns>The response created by this method.</returns>
 		protected virtual WebResponseInfo HandleRequest(WebRequestInfo webRequestInfo)
 		{
-			string requestUri = webRequestInfo.RequestUri;
-			IDictionary queryProps = webRequestInfo.QueryProperties;
 			ITransportHeaders requestHeaders = webRequestInfo.RequestHeaders;
-			Stream requestStream = webRequestInfo.RequestStream;
 
 			// Attempt to log in
 			ITransportHeaders responseHeaders = null;

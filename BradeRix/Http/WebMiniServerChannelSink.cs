@@ -70,15 +70,11 @@ namespace BradeRix.Http
 			}
 			catch (Exception)
 			{
-				string contentType;
-
-				contentType = "text/plain";
-
 				responseStream = StringHelper.CreateMemoryStream("An error has occurred.");
 				responseHeaders = new TransportHeaders();
 				responseHeaders["__HttpStatusCode"] = "500";
 				responseHeaders["__HttpReasonPhrase"] = "Internal Server Error";
-				responseHeaders["Content-Type"] = contentType;
+				responseHeaders["Content-Type"] = "text/plain";
 				responseHeaders["Connection"] = "Close";
 			}
 
@@ -203,17 +199,13 @@ namespace BradeRix.Http
 		/// </summary>
 		public static WebResponseInfo CreateFileNotFoundResponse()
 		{
-			string contentType;
-
-			contentType = "text/plain";
-
 			Stream responseStream;
 			ITransportHeaders responseHeaders;
 			responseStream = StringHelper.CreateMemoryStream("File not found.");
 			responseHeaders = new TransportHeaders();
 			responseHeaders["__HttpStatusCode"] = "404";
 			responseHeaders["__HttpReasonPhrase"] = "File Not Found";
-			responseHeaders["Content-Type"] = contentType;
+			responseHeaders["Content-Type"] = "text/plain";
 			responseHeaders["Connection"] = "Close";
 
 			return new WebResponseInfo(responseHeaders, responseStream);

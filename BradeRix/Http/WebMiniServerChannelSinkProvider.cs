@@ -39,8 +39,7 @@ namespace BradeRix.Http
 			{
 				nextSink = next.CreateSink(channel);
 			}
-			WebMiniServerChannelSink newSink = new WebMiniServerChannelSink(webServer, nextSink);
-			return newSink;
+			return new WebMiniServerChannelSink(webServer, nextSink);
 		}
 
 		/// <summary>

@@ -23,8 +23,7 @@ namespace BradeRix.Messaging
 		/// <returns>Returns a message sender for that specified message envelope.</returns>
 		public IMessageSender CreateMessageSender(MessageEnvelope outgoingEnvelope)
 		{
-			MessageSender newSender = new MessageSender(outgoingEnvelope, this);
-			return newSender;
+			return new MessageSender(outgoingEnvelope, this);
 		}
 	}
 }

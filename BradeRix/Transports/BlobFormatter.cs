@@ -77,11 +77,10 @@ namespace BradeRix.Transports
 
 		private static uint ParseUInt32(byte[] data, int offset)
 		{
-			uint i = ((uint)data[offset+0]<<24)
+			return ((uint)data[offset+0]<<24)
 					+((uint)data[offset+1]<<16)
 					+((uint)data[offset+2]<< 8)
 					+((uint)data[offset+3]    );
-			return i;
 		}
 
 

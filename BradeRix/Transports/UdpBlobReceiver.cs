@@ -59,7 +59,6 @@ namespace BradeRix.Transports
                 listenSocket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                 listenSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, 1);
                 EndPoint ep = new IPEndPoint(IPAddress.Any, port);
-                IPEndPoint epPacket = new IPEndPoint(address, port);
                 listenSocket.Bind(ep);
                 listenSocket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AddMembership, new MulticastOption(address));
                 for (; ; )

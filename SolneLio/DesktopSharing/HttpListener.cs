@@ -33,7 +33,6 @@ namespace SolneLio.DesktopSharing {
 			string requestUri = webRequestInfo.RequestUri;
 			IDictionary queryProperties = webRequestInfo.QueryProperties;
 			ITransportHeaders requestHeaders = webRequestInfo.RequestHeaders;
-			Stream requestStream = webRequestInfo.RequestStream;
 			
 			ITransportHeaders responseHeaders = null;
 			Stream responseStream = null;

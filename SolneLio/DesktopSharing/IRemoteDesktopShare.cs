@@ -139,8 +139,7 @@ namespace SolneLio.DesktopSharing
                 return null;
             }
 
-            string hashedPassword = HashString( password + c_passwordSalt );
-            return hashedPassword;
+            return HashString( password + c_passwordSalt );
         }
 
         private static string HashString(string str)
@@ -154,9 +153,7 @@ namespace SolneLio.DesktopSharing
             HashAlgorithm hashAlg = new SHA256Managed();
             byte[] hash = hashAlg.ComputeHash( b );
 
-            string s = Convert.ToBase64String( hash );
-
-            return s;
+            return Convert.ToBase64String( hash );
         }
     }
 

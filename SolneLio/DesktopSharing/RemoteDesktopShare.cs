@@ -65,8 +65,7 @@ namespace SolneLio.DesktopSharing {
 		private static int CheckUriForCount(string objectUri) {
 			if (objectUri.StartsWith("/")) {
 				try {
-					string countString = objectUri.Substring(1);
-					return int.Parse(countString);
+					return int.Parse(objectUri.Substring(1));
 				}
 				catch {}
 			}
@@ -207,8 +206,7 @@ namespace SolneLio.DesktopSharing {
 				return null;
 			}
 
-			string result = HashString(password + c_passwordSalt);
-			return result;
+			return HashString(password + c_passwordSalt);
 		}
 
 		private static string HashString(string str) {
@@ -223,8 +221,7 @@ namespace SolneLio.DesktopSharing {
 			HashAlgorithm hashAlgorithm = new MD5CryptoServiceProvider();
 			byte[] result = hashAlgorithm.ComputeHash(ba);
 			
-			string resultStr = Convert.ToBase64String(result);
-			return resultStr;
+			return Convert.ToBase64String(result);
 		}
 
 		private static Hashtable s_shareTable = new Hashtable();
